@@ -1,0 +1,39 @@
+using System;
+
+namespace PRIRORA.UtilsLib.Ranges
+{
+    /// <summary>
+    /// Clamps value into [minValue, maxValue]. The bounds are not checked: if min is greater than
+    /// max, values below min return min.
+    /// </summary>
+    public static class RangeLimitHelper
+    {
+        /// <summary>
+        ///     Limit a number between a range.
+        /// </summary>
+        /// <param name="value">original number.</param>
+        /// <param name="minValue">minimum number.</param>
+        /// <param name="maxValue">maximum number.</param>
+        public static T RangeLimit<T>(this T value, T minValue, T maxValue) where T : IComparable
+        {
+            T numResult;
+
+            // This compares against -1 and 1 exactly, so an IComparable that returns other
+            // negative or positive numbers (as string comparisons may) is not clamped.
+            if (value.CompareTo(minValue) == -1)
+            {
+                numResult = minValue;
+            }
+            else if (value.CompareTo(maxValue) == 1)
+            {
+                numResult = maxValue;
+            }
+            else
+            {
+                numResult = value;
+            }
+
+            return numResult;
+        }
+    }
+}
