@@ -32,9 +32,9 @@ namespace PRIRORA.UtilsLib
 
 			int lineLength = firstCharColumn
 							 + bytesPerLine
-							 + Environment.NewLine.Length; // carriage return and line feed (should normally be 2)
+							 + Environment.NewLine.Length; // line break: 1 or 2 characters, depending on the platform
 
-			char[] line = (new String(' ', lineLength - 2) + Environment.NewLine).ToCharArray();
+			char[] line = (new String(' ', lineLength - Environment.NewLine.Length) + Environment.NewLine).ToCharArray();
 
 			StringBuilder result = new StringBuilder((bytesLength + bytesPerLine - 1) / bytesPerLine * lineLength);
 

@@ -124,8 +124,7 @@ namespace PRIRORA.UtilsLib
         {
             using (m_lock.Read())
             {
-                ((ICollection<KeyValuePair<TKey, TValue>>)m_internalDictionary).CopyTo(array, arrayIndex);
-                ((ICollection<TKey>)m_internalKeyList).CopyTo(array.Select(kvp => kvp.Key).ToArray(), arrayIndex);
+                m_internalKeyList.Select(k => new KeyValuePair<TKey, TValue>(k, m_internalDictionary[k])).ToArray().CopyTo(array, arrayIndex);
             }
         }
 
