@@ -17,6 +17,24 @@ namespace PRIRORA.UtilsLib.Tests
         public const string Name = "Process-wide state";
     }
 
+    /// <summary>
+    /// A new empty folder under the temporary path, deleted with its contents on Dispose.
+    /// </summary>
+    internal sealed class TempFolder : IDisposable
+    {
+        public TempFolder()
+        {
+            FullName = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "UtilsLib.Tests", Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        public string FullName { get; }
+
+        public void Dispose()
+        {
+            Directory.Delete(FullName, true);
+        }
+    }
+
     internal static class TestSupport
     {
         /// <summary>
@@ -29,14 +47,6 @@ namespace PRIRORA.UtilsLib.Tests
             trace.Listeners.Clear();
             trace.Listeners.Add(new TextWriterTraceListener(log));
             return trace;
-        }
-
-        /// <summary>
-        /// A new empty folder under the temporary path.
-        /// </summary>
-        public static string CreateTempFolder()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "UtilsLib.Tests", Guid.NewGuid().ToString("N"))).FullName;
         }
 
         /// <summary>
