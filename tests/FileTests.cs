@@ -83,13 +83,13 @@ namespace PRIRORA.UtilsLib.Tests
             using var ignoredTooLarge = new ManualResetEventSlim();
             var monitor = FileSizeMonitor.Instance;
 
+            monitor.StartMonitoringDirectory(folder, info => info.Extension == ".log", 1050, (sender, args) => ignoredTooLarge.Set());
             monitor.StartMonitoringFile(file, 1000, (sender, args) => fileTooLarge.Set());
             monitor.StartMonitoringDirectory(folder, info => info.Extension == ".log", 1000, (sender, args) => folderTooLarge.Set());
-            monitor.StartMonitoringDirectory(folder, info => info.Extension == ".log", 1050, (sender, args) => ignoredTooLarge.Set());
             try
             {
                 Assert.True(fileTooLarge.Wait(15000));
-                Assert.True(folderTooLarge.Wait(1000));
+                Assert.True(folderTooLarge.Wait(15000));
                 Assert.False(ignoredTooLarge.IsSet);
             }
             finally

@@ -38,12 +38,13 @@ namespace PRIRORA.UtilsLib.Tests
     internal static class TestSupport
     {
         /// <summary>
-        /// A trace source that writes every event into the returned log.
+        /// A trace source that writes its error events into the returned log. Lower levels are left
+        /// out, so that background threads do not write while a test reads the log.
         /// </summary>
         public static TraceSource CreateTrace(out StringWriter log)
         {
             log = new StringWriter();
-            var trace = new TraceSource("UtilsLib.Tests", SourceLevels.All);
+            var trace = new TraceSource("UtilsLib.Tests", SourceLevels.Error);
             trace.Listeners.Clear();
             trace.Listeners.Add(new TextWriterTraceListener(log));
             return trace;
