@@ -51,7 +51,7 @@ namespace PRIRORA.UtilsLib.Tests
         }
 
         /// <summary>
-        /// Runs a public static method of this test assembly against a private copy of the library,
+        /// Runs a non-public static method of this test assembly against a private copy of the library,
         /// so that one-way, process-wide state such as the application shutdown starts fresh and
         /// stays away from the other tests.
         /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PRIRORA.UtilsLib.Tests
@@ -10,7 +10,9 @@ namespace PRIRORA.UtilsLib.Tests
     {
         private sealed class Worker : RunableThread
         {
-            public int Runs;
+            private int m_runs;
+
+            public int Runs => m_runs;
 
             public void Start()
             {
@@ -20,7 +22,7 @@ namespace PRIRORA.UtilsLib.Tests
             protected override void OnRun()
             {
                 StopEvent.WaitOne();
-                Interlocked.Increment(ref Runs);
+                Interlocked.Increment(ref m_runs);
             }
         }
 
