@@ -11,7 +11,7 @@ namespace PRIRORA.UtilsLib
         /// Adjacent representable doubles differ by exactly one here.
         /// </summary>
         private static bool ApproximatelyEqual(double a, double b, long representationTolerance) =>
-            Math.Abs(DoubleToTwosCompliment(a) - DoubleToTwosCompliment(b)) <= representationTolerance;
+            Math.Abs((decimal)DoubleToTwosCompliment(a) - DoubleToTwosCompliment(b)) <= representationTolerance;
 
         private static long DoubleToTwosCompliment(double value)
         {

@@ -1175,9 +1175,8 @@ namespace PRIRORA.UtilsLib
                 value *= 1000.0;
             }
 
-            // This loop stops only when index reaches the array length, so a value of at least
-            // 1000 E would index one past "E" and throw. For example, 1500 gives "1.5k".
-            while (Math.Abs(value) >= 1000.0 && index < s_unitPrefixes.Length)
+            // Large values scale down no further than "E". For example, 1500 gives "1.5k".
+            while (Math.Abs(value) >= 1000.0 && index < s_unitPrefixes.Length - 1)
             {
                 ++index;
                 value /= 1000.0;
@@ -1199,10 +1198,9 @@ namespace PRIRORA.UtilsLib
         /// <returns>String representation of the value with the correct metric prefix and units as requested.</returns>
         public static string ToPrefixedBytes(long bytes, string formatString = "0.###")
         {
-            // Negative inputs fail every >= test, so they fall through to the plain byte branch.
-            // The sign prefix inside that format string is added on top of the number's own minus
-            // sign.
+            // The thresholds and shifts work on the magnitude; the sign is put in front once.
             var sign = bytes < 0 ? "-" : "";
+            bytes = Math.Abs(bytes);
 
             double readable;
             string suffix;

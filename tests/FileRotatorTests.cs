@@ -106,7 +106,23 @@ namespace PRIRORA.UtilsLib.Tests
             var status = rotator.AllFilesStatuses.Single();
             Assert.Equal(1UL, status.CurrentSequenceNumber);
             Assert.Equal(FileEvent.FailedWrite, status.EventsLog.MostRecentEvent.Event);
+            Assert.Equal(status.EventsLog.AllEvents.Length, status.EventsLog.EventCount);
+            Assert.Equal(0, new FileEventsLog().EventCount);
             Assert.Equal("one", rotator.ReadFromRotatedFile(s_read, out _, out _));
+        }
+
+        [Fact]
+        public void StatusesAreOrderedByTheirLatestSuccessfulRead()
+        {
+            var trace = TestSupport.CreateTrace(out _);
+            var a = new RotatedFileStatus(trace);
+            var b = new RotatedFileStatus(trace);
+            var unread = new RotatedFileStatus(trace);
+            a.LogEventNow(FileEvent.SuccessfulRead, "a");
+            b.LogEventNow(FileEvent.SuccessfulRead, "b");
+            a.LogEventNow(FileEvent.SuccessfulRead, "a");
+
+            Assert.Equal(new[] { b, a }, new[] { a, b, unread }.OrderByLeastRecentlyRead());
         }
     }
 }

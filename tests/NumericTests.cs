@@ -21,6 +21,8 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.True(DoubleExtensions.ApproximatelyEquals(-0.0, 0.0));
             Assert.False(DoubleExtensions.ApproximatelyEquals(1.0, 1.0 + 1e-12));
             Assert.True(DoubleExtensions.ApproximatelyEquals(1.0, 1.0 + 1e-12, 10000L));
+            Assert.False(DoubleExtensions.ApproximatelyEquals(2.0, -2.0));
+            Assert.False(DoubleExtensions.ApproximatelyEquals(1.5, -3.0));
 
             Assert.True(FloatingPointExtensions.ApproximatelyEquals(1e10, Math.BitIncrement(1e10)));
             Assert.False(FloatingPointExtensions.ApproximatelyEquals(1e10, 1e10 + 1));
@@ -56,6 +58,10 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal(3, 5.RangeLimit(0, 3));
             Assert.Equal(0, (-1).RangeLimit(0, 3));
             Assert.Equal(2, 2.RangeLimit(0, 3));
+            Assert.Equal((byte)100, ((byte)200).RangeLimit((byte)0, (byte)100));
+            Assert.Equal((short)100, ((short)500).RangeLimit((short)0, (short)100));
+            Assert.Equal('f', 'z'.RangeLimit('a', 'f'));
+            Assert.Equal('a', 'A'.RangeLimit('a', 'f'));
             Assert.Equal(7, RangeWrap.Wrap(-3, 0, 9));
             Assert.Equal(2, RangeWrap.Wrap(12, 0, 9));
             Assert.Equal(10, RangeWrap.Wrap(15, 10, 14));

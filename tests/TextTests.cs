@@ -42,6 +42,7 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal("0.1p", MetricUnitsHelper.ToPrefixedUnits(1e-13));
             Assert.Equal("0", MetricUnitsHelper.ToPrefixedUnits(0));
             Assert.Equal("1.50k", MetricUnitsHelper.ToPrefixedUnits(1500, formatString: "0.00"));
+            Assert.Equal("2000EHz", MetricUnitsHelper.ToPrefixedUnits(2e21, "Hz"));
 
             Assert.Equal("512B", MetricUnitsHelper.ToPrefixedBytes(512));
             Assert.Equal("1.5kB", MetricUnitsHelper.ToPrefixedBytes(1536));
@@ -50,6 +51,8 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal("2TB", MetricUnitsHelper.ToPrefixedBytes(2L << 40));
             Assert.Equal("5PB", MetricUnitsHelper.ToPrefixedBytes(5L << 50));
             Assert.Equal("1EB", MetricUnitsHelper.ToPrefixedBytes(1L << 60));
+            Assert.Equal("-5B", MetricUnitsHelper.ToPrefixedBytes(-5));
+            Assert.Equal("-1.5kB", MetricUnitsHelper.ToPrefixedBytes(-1536));
 
             Assert.Equal("100 B", MemoryStrings.GetSizeReadable(100));
             Assert.Equal("1.5KB", MemoryStrings.GetSizeReadable(1536));
@@ -58,6 +61,8 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal("5TB", MemoryStrings.GetSizeReadable(5L << 40));
             Assert.Equal("5PB", MemoryStrings.GetSizeReadable(5L << 50));
             Assert.Equal("1EB", MemoryStrings.GetSizeReadable(1L << 60));
+            Assert.Equal("-100 B", MemoryStrings.GetSizeReadable(-100));
+            Assert.Equal("-1.5KB", MemoryStrings.GetSizeReadable(-1536));
         }
 
         [Fact]

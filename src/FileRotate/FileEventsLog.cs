@@ -111,10 +111,9 @@ namespace PRIRORA.UtilsLib.FileRotate
         }
 
         /// <summary>
-        /// This counts event kinds, which is always the number of enum values, not the number of
-        /// stored records.
+        /// The number of stored records, of every kind.
         /// </summary>
-        public int EventCount { get { lock (m_events) return m_events.Count; } }
+        public int EventCount { get { lock (m_events) return m_events.Values.Sum(records => records.Count); } }
 
         /// <summary>
         /// Rejects records older than the newest stored one, so every list stays in ascending

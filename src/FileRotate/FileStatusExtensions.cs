@@ -67,11 +67,11 @@ namespace PRIRORA.UtilsLib.FileRotate
         }
         
         /// <summary>
-        /// Orders statuses by their earliest successful read. Statuses never read successfully are
-        /// left out entirely.
+        /// Orders statuses by their latest successful read, least recent first. Statuses never read
+        /// successfully are left out entirely.
         /// </summary>
         public static IEnumerable<RotatedFileStatus> OrderByLeastRecentlyRead(this IEnumerable<RotatedFileStatus> fileStatuses)
-            => fileStatuses.Select(fs => new {fs, readEvent = fs.EventsLog.GetLeastRecentRecordOfEvent(FileEvent.SuccessfulRead)})
+            => fileStatuses.Select(fs => new {fs, readEvent = fs.EventsLog.GetMostRecentRecordOfEvent(FileEvent.SuccessfulRead)})
                            .Where(pair => pair.readEvent != null)
                            .OrderBy(pair => pair.readEvent.SequenceNumber)
                            .Select(pair => pair.fs);

@@ -18,13 +18,11 @@ namespace PRIRORA.UtilsLib.Ranges
         {
             T numResult;
 
-            // This compares against -1 and 1 exactly, so an IComparable that returns other
-            // negative or positive numbers (as string comparisons may) is not clamped.
-            if (value.CompareTo(minValue) == -1)
+            if (value.CompareTo(minValue) < 0)
             {
                 numResult = minValue;
             }
-            else if (value.CompareTo(maxValue) == 1)
+            else if (value.CompareTo(maxValue) > 0)
             {
                 numResult = maxValue;
             }

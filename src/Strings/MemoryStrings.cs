@@ -12,6 +12,7 @@ namespace PRIRORA.UtilsLib.Strings
         public static string GetSizeReadable(long bytes)
         {
             String negativePrefix = bytes < 0 ? "-" : "";
+            bytes = Math.Abs(bytes);
 
             double readable;
             string suffix;
