@@ -156,6 +156,10 @@ namespace PRIRORA.UtilsLib
 
             lock (m_taskLock)
             {
+                // Dispose sets m_disposed and disposes the event under this lock.
+                if (m_disposed)
+                    return;
+
                 // The flag is set before the running check. A task already sleeping then sees it
                 // on its next check and waits again instead of processing early.
                 m_dataAdded.Set();
@@ -368,18 +372,17 @@ namespace PRIRORA.UtilsLib
                 }
 
                 // Disposes the event only when no task is running. Otherwise the continuation does
-                // it. Note that m_taskRunning is read here under m_batchedDataLock, not
-                // m_taskLock.
-                if (!m_taskRunning)
-                    m_dataAdded.Dispose();
+                // it, as it reads m_disposed and m_taskRunning under the same m_taskLock.
+                lock (m_taskLock)
+                {
+                    m_disposed = true;
+                    if (!m_taskRunning)
+                        m_dataAdded.Dispose();
+                }
             }
 
             // A task that already copied the action to a local can still run it once.
             m_processBatchAction = null;
-
-            // Set this after releasing the locks because other code in the class
-            // might be waiting to lock the m_taskLock from the task continuation action.
-            m_disposed = true;
         }
 
         #endregion

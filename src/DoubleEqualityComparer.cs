@@ -21,7 +21,9 @@ namespace PRIRORA.UtilsLib
 
         public int GetHashCode(double obj)
             {
-            return obj.GetHashCode();
+            // Values within the threshold must hash alike, and that chains across any range, so
+            // every value shares one hash code.
+            return 0;
             }
         }
     }

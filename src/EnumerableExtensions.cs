@@ -327,8 +327,8 @@ namespace PRIRORA.UtilsLib
                 foreach (var i in enumerable)
                 {
                     // Order matters. For item hashes a and b the result is (17 * 23 + a) * 23 + b,
-                    // wrapping on overflow because of unchecked.
-                    hash = hash * 23 + i.GetHashCode();
+                    // wrapping on overflow because of unchecked. A null item hashes to 0.
+                    hash = hash * 23 + EqualityComparer<T>.Default.GetHashCode(i);
                 }
 
                 return hash;

@@ -16,10 +16,9 @@ namespace PRIRORA.UtilsLib
 
 		public void StartMonitoringFile(string filePath, long maxSize, EventHandler maxSizeExceededEventHandler)
 		{
-			CreatePollingThreadIfNecessary();
-
 			lock (m_monitorLock)
 			{
+				CreatePollingThreadIfNecessary();
 				m_monitors.Add(new FileMonitor(filePath, maxSize, maxSizeExceededEventHandler));
 			}
 		}
@@ -38,10 +37,9 @@ namespace PRIRORA.UtilsLib
 
 		public void StartMonitoringDirectory(string directoryPath, Func<FileInfo, bool> fileShouldBeIncluded, long maxSize, EventHandler maxSizeExceededEventHandler)
 		{
-			CreatePollingThreadIfNecessary();
-
 			lock (m_monitorLock)
 			{
+				CreatePollingThreadIfNecessary();
 				m_monitors.Add(new DirectoryMonitor(directoryPath, fileShouldBeIncluded, maxSize, maxSizeExceededEventHandler));
 			}
 		}

@@ -135,7 +135,7 @@ namespace PRIRORA.UtilsLib
         /// <returns></returns>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            return Remove(item.Key);
+            return Contains(item) && Remove(item.Key);
         }
 
         /// <summary>
@@ -413,8 +413,13 @@ namespace PRIRORA.UtilsLib
         {
             using (m_lock.Write())
             {
-                // Adding to the dictionary first means a duplicate key throws ArgumentException
-                // before the key list changes. Index 0 puts the key first; index Count appends it.
+                // An index outside 0..Count throws before either collection changes. Adding to the
+                // dictionary first means a duplicate key throws ArgumentException before the key
+                // list changes. Index 0 puts the key first; index Count appends it.
+                if (index < 0 || index > m_internalKeyList.Count)
+                {
+                    throw new System.ArgumentOutOfRangeException(nameof(index));
+                }
                 m_internalDictionary.Add(key, value);
                 m_internalKeyList.Insert(index, key);
             }

@@ -71,6 +71,11 @@ namespace PRIRORA.UtilsLib
         public static bool ApplicationIsShuttingDown { get; private set; }
 
         /// <summary>
+        /// Set to 1 by the first call of InformBeginShuttingDown, before any of its events.
+        /// </summary>
+        private static int s_beginShuttingDownInformed;
+
+        /// <summary>
         /// Inform packages that application initialisation is beginning. 
         /// </summary>
         public static void InformBeginInit()
@@ -96,8 +101,9 @@ namespace PRIRORA.UtilsLib
         /// <param name="shutdownSource">The source of the shutdown.</param>
         public static void InformBeginShuttingDown(ShutdownSource shutdownSource)
         {
-            // Only the first call raises the shutdown events; later calls do nothing.
-            if (!ApplicationHasBegunShuttingDown)
+            // Only the first call raises the shutdown events; later calls do nothing, including
+            // calls made at the same time or from the handlers below.
+            if (Interlocked.Exchange(ref s_beginShuttingDownInformed, 1) == 0)
             {
                 // Raised before the flag is set, so these handlers still see
                 // ApplicationHasBegunShuttingDown as false.

@@ -75,16 +75,23 @@ namespace PRIRORA.UtilsLib
         /// <param name="thread"></param>
         public static void Add(Thread thread)
         {
+            ThreadInfo replaced = null;
             lock (s_threads)
             {
-                // A live thread's id cannot collide. The existing entry is kept, so a reused id
-                // keeps its old ThreadInfo until the timer purges the dead thread.
+                // A live thread's id cannot collide. An entry for the same thread is kept; an entry
+                // for a dead thread whose id was reused is replaced, and unregistered below.
                 var id = thread.ManagedThreadId;
-                if (!s_threads.ContainsKey(id))
+                if (!s_threads.TryGetValue(id, out var existing) || existing.ManagedThread != thread)
                 {
                     //don't know if this thread has been registered before.
-                    s_threads.Add(id, new ThreadInfo { ManagedThread = thread, DebugName = "", RaisedRegistered = false });
+                    replaced = existing;
+                    s_threads[id] = new ThreadInfo { ManagedThread = thread, DebugName = "", RaisedRegistered = false };
                 }
+            }
+
+            if (replaced != null)
+            {
+                OnThreadUnregistered(replaced);
             }
         }
 
@@ -96,11 +103,15 @@ namespace PRIRORA.UtilsLib
         public static void Add(string debugName = null)
         {
             ThreadInfo info;
+            ThreadInfo replaced = null;
             lock (s_threads)
             {
                 var id = Thread.CurrentThread.ManagedThreadId;
-                if (!s_threads.TryGetValue(id, out info))
+                // An entry left by a dead thread whose id was reused is replaced, and unregistered
+                // below.
+                if (!s_threads.TryGetValue(id, out info) || info.ManagedThread != Thread.CurrentThread)
                 {
+                    replaced = info;
                     info = new ThreadInfo
                     {
                         ManagedThread = Thread.CurrentThread,
@@ -108,13 +119,18 @@ namespace PRIRORA.UtilsLib
                         RaisedRegistered = false
                     };
 
-                    s_threads.Add(id, info);
+                    s_threads[id] = info;
                 }
                 else
                 {
                     // A null name is stored as null, replacing the current name.
                     info.DebugName = debugName;
                 }
+            }
+
+            if (replaced != null)
+            {
+                OnThreadUnregistered(replaced);
             }
 
             if (!info.RaisedRegistered)
@@ -160,11 +176,11 @@ namespace PRIRORA.UtilsLib
 
         private static bool OnThreadRegistered(ThreadInfo threadInfo)
         {
-            // The event is read twice, so a subscriber leaving between the reads still returns
-            // true without a handler having run.
-            if (ThreadRegistered != null)
+            // The event is read once, so true means a handler has run.
+            var threadRegistered = ThreadRegistered;
+            if (threadRegistered != null)
             {
-                ThreadRegistered?.Invoke(null, threadInfo);
+                threadRegistered.Invoke(null, threadInfo);
 
                 return true;
             }

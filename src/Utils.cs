@@ -314,11 +314,10 @@ namespace PRIRORA.UtilsLib
             // event here, only when the thread itself calls Add with a name.
             ThreadManager.Add(m_thread);
 
-            // Wait for the thread to be alive.
-            while (!m_thread.IsAlive)
+            // Wait for the thread to have started. An OnRun that has already returned counts as
+            // started, so the loop cannot keep spinning.
+            while ((m_thread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
             {
-                // The loop exits as soon as the thread has started. If OnRun returns very quickly,
-                // IsAlive may already be false again and the loop could keep spinning.
                 Thread.Sleep(1);
             }
         }
@@ -566,13 +565,20 @@ namespace PRIRORA.UtilsLib
     {
         /// <summary>
         /// The sentinels mean that, before any reading, Min reports long.MaxValue ticks and Max
-        /// reports long.MinValue ticks converted to milliseconds; Reset does not restore them.
+        /// reports long.MinValue ticks converted to milliseconds; Reset restores them.
         /// </summary>
         private long m_minIntervalTime = long.MaxValue;
         private long m_maxIntervalTime = long.MinValue;
 
         public MaxMinReservoirProfilingStopwatch(string name, int reservoirSize = 10000) : base(name, reservoirSize)
         {
+        }
+
+        public override void Reset()
+        {
+            base.Reset();
+            m_minIntervalTime = long.MaxValue;
+            m_maxIntervalTime = long.MinValue;
         }
 
         public float MaxIntervalTime => StopwatchHelperFunctions.TimestampTicksToMilliseconds(m_maxIntervalTime);

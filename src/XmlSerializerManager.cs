@@ -41,12 +41,13 @@ namespace PRIRORA.UtilsLib
         {
             // Extra types are sorted before XOR, so their order does not change the key. XOR of
             // equal values cancels, so duplicated extra types are dropped from the key, and an odd
-            // number of repeats equals one.
+            // number of repeats equals one. Only the root type is scaled, so swapping the root type
+            // with an extra type gives another key.
             var key = type.TypeHandle.Value.ToInt64() * 397;
             if (extraTypes != null && extraTypes.Length != 0)
             {
                 key ^= extraTypes
-                    .Select(et => et.TypeHandle.Value.ToInt64() * 397)
+                    .Select(et => et.TypeHandle.Value.ToInt64())
                     .OrderBy(t => t)
                     .Aggregate((et, et2) => (et = et ^ et2));
             }

@@ -70,6 +70,12 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal("three", restarted.ReadFromRotatedFile(s_read, out sequenceNumber, out _));
             Assert.True(Write(restarted, 4, "four"));
             Assert.Equal(new[] { "3.txt", "4.txt" }, FileNames(folder));
+
+            using var untracedTemp = new TempFolder();
+            var untraced = new FileRotator(new NumberedFiles(untracedTemp.FullName), 1, null);
+            Assert.True(Write(untraced, 1, "one"));
+            Assert.True(Write(untraced, 2, "two"));
+            Assert.Equal(new[] { "2.txt" }, FileNames(untracedTemp.FullName));
         }
 
         [Fact]

@@ -67,6 +67,12 @@ namespace PRIRORA.UtilsLib.Tests
             stream.Position = 0;
             var fromStream = FileSerializableObject<Preset>.DeserializeFromStreamViaXmlSerializer(stream);
             Assert.Equal(("Vocal", 7, false), (fromStream.Name, fromStream.Level, fromStream.Rebuilt));
+
+            using var nameStream = new MemoryStream();
+            FileSerializableObject<Preset>.SerializeToStreamViaXmlSerializer(preset, new MemoryStream(), new[] { typeof(string) });
+            FileSerializableObject<string>.SerializeToStreamViaXmlSerializer("Vocal", nameStream, new[] { typeof(Preset) });
+            nameStream.Position = 0;
+            Assert.Equal("Vocal", FileSerializableObject<string>.DeserializeFromStreamViaXmlSerializer(nameStream, new[] { typeof(Preset) }));
         }
 
         [Fact]

@@ -52,6 +52,8 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal(3, value);
             Assert.Throws<System.ArgumentException>(() => dictionary.Insert(0, "c", 30));
             Assert.Equal("b", dictionary.KeyAt(0));
+            Assert.False(dictionary.Remove(KeyValuePair.Create("c", 30)));
+            Assert.True(dictionary.ContainsKey("c"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PRIRORA.UtilsLib.Hashing;
 using PRIRORA.UtilsLib.Maths;
 using PRIRORA.UtilsLib.Ranges;
@@ -16,6 +17,7 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.True(comparer.Equals(2.0, 2.5));
             Assert.False(comparer.Equals(2.0, 2.6));
             Assert.False(comparer.Equals(double.NaN, double.NaN));
+            Assert.Single(new[] { 2.0, 2.3 }.Distinct(comparer));
 
             Assert.True(DoubleExtensions.ApproximatelyEquals(1.0, Math.BitIncrement(1.0)));
             Assert.True(DoubleExtensions.ApproximatelyEquals(-0.0, 0.0));

@@ -26,6 +26,18 @@ namespace PRIRORA.UtilsLib.Tests
             }
         }
 
+        private sealed class QuickWorker : RunableThread
+        {
+            public void Start()
+            {
+                StartRunning("quick worker");
+            }
+
+            protected override void OnRun()
+            {
+            }
+        }
+
         private sealed class Answer : TaskRunner<int>
         {
             public Answer() : base("answer")
@@ -53,6 +65,15 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.True(worker.IsRunning);
             worker.StopRunning();
             Assert.Equal(2, worker.Runs);
+
+            using var quickWorker = new QuickWorker();
+            Assert.True(Task.Run(() =>
+            {
+                for (var i = 0; i < 200; i++)
+                {
+                    quickWorker.Start();
+                }
+            }).Wait(20000));
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace PRIRORA.UtilsLib.FileRotate
                     .ForEach(rfs =>
                                  {
                                      var path = m_filePathsComposer.ComposeFilePath(rfs.CurrentSequenceNumber.Value);
-                                     m_traceSource.TraceEvent(TraceEventType.Warning, 0, $"File rotator file '{path}' detected as corrupt: deleting");
+                                     m_traceSource?.TraceEvent(TraceEventType.Warning, 0, $"File rotator file '{path}' detected as corrupt: deleting");
                                      if (fileReadOperation.DeleteFile(rfs, path))
                                      {
                                          // The slot is cleared only when the delete succeeded.
@@ -144,7 +144,7 @@ namespace PRIRORA.UtilsLib.FileRotate
             {
                 // The slot now holds a newly written file, so the file it held before leaves the rotation.
                 var filePath = m_filePathsComposer.ComposeFilePath(previousCurrentSequenceNumber.Value);
-                m_traceSource.TraceEvent(TraceEventType.Information, 0, $"File rotator file '{filePath}' going out of rotation: deleting");
+                m_traceSource?.TraceEvent(TraceEventType.Information, 0, $"File rotator file '{filePath}' going out of rotation: deleting");
                 fileWriteOperation.DeleteFile(targetFileStatus, filePath);
             }
 

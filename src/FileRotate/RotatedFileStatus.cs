@@ -27,7 +27,7 @@ namespace PRIRORA.UtilsLib.FileRotate
 
         internal void UpdateSequenceNumber(ulong? value)
         {
-            m_traceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0,
+            m_traceSource?.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0,
                                      $"Replacing sequence number {CurrentSequenceNumber?.ToString(CultureInfo.InvariantCulture) ?? "<unset>"} with {value?.ToString(CultureInfo.InvariantCulture) ?? "<unset>"}.");
             CurrentSequenceNumber = value;
         }
