@@ -123,10 +123,10 @@ namespace PRIRORA.UtilsLib
             lock (m_batchedDataLock)
             {
                 // This will happen if someone calls Dispose
-                if ((object?)m_batchedData == null) return 0;
+                if (m_batchedData == null) return 0;
 
                 // This cannot happen if T is a structure, but it can happen if it's a reference class
-                if ((object?)data == null)
+                if (data == null)
                 {
                     m_trace?.TraceEvent(TraceEventType.Warning, 0, "An attempt was made to add a null reference to the batched data.");
                     // A null item is dropped, but the current count is still returned, so the
@@ -230,7 +230,7 @@ namespace PRIRORA.UtilsLib
 
                 lock (m_batchedDataLock)
                 {
-                    if ((object?)m_batchedData is not null)
+                    if (m_batchedData is not null)
                     {
                         // Copying and clearing under the lock means items added while the action
                         // runs go into the next batch, never this one.
@@ -240,11 +240,11 @@ namespace PRIRORA.UtilsLib
                 }
 
                 // Empty batches never reach the action.
-                if ((object?)batchedData is not null && batchedData.Length > 0)
+                if (batchedData is not null && batchedData.Length > 0)
                 {
                     Action<T[]>? processBatchAction = m_processBatchAction;
 
-                    if ((object?)processBatchAction is not null)
+                    if (processBatchAction is not null)
                     {
                         try
                         {
@@ -365,7 +365,7 @@ namespace PRIRORA.UtilsLib
             // Clear batched data list
             lock (m_batchedDataLock)
             {
-                if ((object?)m_batchedData is not null)
+                if (m_batchedData is not null)
                 {
                     m_batchedData.Clear();
                     m_batchedData = null;

@@ -7,7 +7,7 @@ namespace PRIRORA.UtilsLib
 	{
 		public static IEnumerable<T> DeepClones<T>(this IEnumerable<T> items) where T : IDeepCloneable
 		{
-			return items.Select(item => (T)(item.DeepClone()));
+			return items.Select(item => (T)item.DeepClone());
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace PRIRORA.UtilsLib
 
 			// Relative comparison for larger values unless an absolute precision was requested
 			if ((Math.Abs(a) >= 1.0 || Math.Abs(b) >= 1.0) && precision == null)
-				return AlmostEqualUlps(a, b, (long)(maxUlpsDifference ?? defaultMaxUlpsDifference));
+				return AlmostEqualUlps(a, b, maxUlpsDifference ?? defaultMaxUlpsDifference);
 
 			return Math.Abs(a - b) <= (precision ?? defaultDoubleEpsilon);
 		}

@@ -11,7 +11,7 @@ namespace PRIRORA.UtilsLib.Hashing
             long hash = 0;
             foreach (var c in str)
             {
-                hash = 101 * hash + (int) c;
+                hash = 101 * hash + c;
             }
 
             return hash;

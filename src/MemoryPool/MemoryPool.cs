@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace PRIRORA.UtilsLib.MemoryPool
@@ -25,7 +24,7 @@ namespace PRIRORA.UtilsLib.MemoryPool
             {
                 if (m_items.Count == 0)
                 {
-                    return Activator.CreateInstance<T>();
+                    return new T();
                 }
                 return m_items.Pop();
             }
