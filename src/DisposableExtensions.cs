@@ -14,7 +14,7 @@ namespace PRIRORA.UtilsLib
             foreach (IDisposable disposable in disposables.WhereNotNull())
                 {
                 disposable.Dispose();
-                };
+                }
             }
         }
     }

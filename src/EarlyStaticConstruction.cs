@@ -40,7 +40,7 @@ namespace PRIRORA.UtilsLib
                 // exception's message leaves them out.
                 throw new InvalidOperationException(
                     e.LoaderExceptions.Aggregate("RTLE exceptions: ", (result, next) =>
-                                                                          result = result + " " + next.ToString()));
+                                                                          result + " " + next.ToString()));
                 }
             }
         }

@@ -97,8 +97,7 @@ namespace PRIRORA.UtilsLib
                 Array.Reverse(destination);
             }
 
-            var output = BitConverter.ToUInt16(destination, 0);
-            return output;
+            return BitConverter.ToUInt16(destination, 0);
         }
 
         /// <summary>
@@ -117,8 +116,7 @@ namespace PRIRORA.UtilsLib
             {
                 Array.Reverse(destination);
             }
-            var output = BitConverter.ToUInt32(destination, 0);
-            return output;
+            return BitConverter.ToUInt32(destination, 0);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace PRIRORA.UtilsLib
                 key ^= extraTypes
                     .Select(et => et.TypeHandle.Value.ToInt64())
                     .OrderBy(t => t)
-                    .Aggregate((et, et2) => (et = et ^ et2));
+                    .Aggregate((et, et2) => et ^ et2);
             }
 
             return key;

@@ -62,8 +62,7 @@ namespace PRIRORA.UtilsLib.Strings
             readable /= 1024;
 
             // "0.###" keeps at most three decimals and drops trailing zeros.
-            var retVal = negativePrefix + readable.ToString("0.###", CultureInfo.InvariantCulture) + suffix;
-            return retVal;
+            return negativePrefix + readable.ToString("0.###", CultureInfo.InvariantCulture) + suffix;
         }
     }
 }
