@@ -236,15 +236,15 @@ namespace PRIRORA.UtilsLib
                     return null;
 
                 // The key-to-instance map for this service type.
-                Dictionary<string, object?> instance = m_instances[serviceType];
+                Dictionary<string, object?> keyedInstances = m_instances[serviceType];
 
                 // An unknown key returns null, like an unregistered type.
-                if (!instance.ContainsKey(key))
+                if (!keyedInstances.ContainsKey(key))
                     return null;
 
                 // If instance is null, this is a deferred instantiation, so
                 // create the instance on first use
-                object? item = instance[key];
+                object? item = keyedInstances[key];
 
                 // This registration is a deferred instantiation, so
                 // create and return the instance on first use
@@ -257,7 +257,7 @@ namespace PRIRORA.UtilsLib
                         // Each key gets its own instance, created and stored under the same
                         // locking and failure rules as singletons.
                         item = Activator.CreateInstance(serviceType);
-                        instance[key] = item;
+                        keyedInstances[key] = item;
                     }
                     finally
                     {

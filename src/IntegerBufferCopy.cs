@@ -70,15 +70,15 @@ namespace PRIRORA.UtilsLib
 
         public static long CopyInt64FromByteArray(byte[] source, int offset)
         {
-            byte[] length = new byte[8];
+            var destination = new byte[8];
             // Reads the 8-byte little-endian layout written by CopyToByteArray(long). Fewer than 8
             // bytes after offset makes Array.Copy throw ArgumentException.
-            Array.Copy(source, offset, length, 0, 8);
+            Array.Copy(source, offset, destination, 0, 8);
             if (!BitConverter.IsLittleEndian)
             {
-                Array.Reverse(length);
+                Array.Reverse(destination);
             }
-            return BitConverter.ToInt64(length, 0);
+            return BitConverter.ToInt64(destination, 0);
         }
 
         /// <summary>

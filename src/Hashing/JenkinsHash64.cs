@@ -16,10 +16,10 @@ namespace PRIRORA.UtilsLib.Hashing
             a = b = 0x9e3779b9;
             var c = 0xDEADBEEF;
 
-            var index2 = 0;
+            var charIndex = 0;
 
             // Characters are packed two per uint, the second in the high 16 bits.
-            a += regularity[index2++] | (uint) regularity[index2] << 16;
+            a += regularity[charIndex++] | (uint) regularity[charIndex] << 16;
             c += (uint) regular;
             b += (uint) index;
 
@@ -30,12 +30,12 @@ namespace PRIRORA.UtilsLib.Hashing
             var length = name.Length * 2;
             var remainingLength = length;
 
-            index2 = 0;
+            charIndex = 0;
             while (remainingLength >= 12)
             {
-                a += name[index2++] | (uint) name[index2++] << 16;
-                b += name[index2++] | (uint) name[index2++] << 16;
-                c += name[index2++] | (uint) name[index2++] << 16;
+                a += name[charIndex++] | (uint) name[charIndex++] << 16;
+                b += name[charIndex++] | (uint) name[charIndex++] << 16;
+                c += name[charIndex++] | (uint) name[charIndex++] << 16;
                 Mix(ref a, ref b, ref c);
                 remainingLength -= 12;
             }
@@ -47,25 +47,25 @@ namespace PRIRORA.UtilsLib.Hashing
             switch (remainingLength)
             {
                 case 10:
-                    a += name[index2++] | (uint) name[index2++] << 16;
-                    b += name[index2++] | (uint) name[index2++] << 16;
+                    a += name[charIndex++] | (uint) name[charIndex++] << 16;
+                    b += name[charIndex++] | (uint) name[charIndex++] << 16;
                     // The last char is shifted by 8, not 16, unlike the others; changing it
                     // changes every hash for names whose length is 5 mod 6.
-                    c += (uint) name[index2] << 8;
+                    c += (uint) name[charIndex] << 8;
                     goto case 0;
                 case 8:
-                    a += name[index2++] | (uint) name[index2++] << 16;
-                    b += name[index2++] | (uint) name[index2] << 16;
+                    a += name[charIndex++] | (uint) name[charIndex++] << 16;
+                    b += name[charIndex++] | (uint) name[charIndex] << 16;
                     goto case 0;
                 case 6:
-                    a += name[index2++] | (uint) name[index2++] << 16;
-                    b += name[index2];
+                    a += name[charIndex++] | (uint) name[charIndex++] << 16;
+                    b += name[charIndex];
                     goto case 0;
                 case 4:
-                    a += name[index2++] | (uint) name[index2] << 16;
+                    a += name[charIndex++] | (uint) name[charIndex] << 16;
                     goto case 0;
                 case 2:
-                    a += name[index2];
+                    a += name[charIndex];
                     goto case 0;
                 case 0:
                     Mix(ref a, ref b, ref c);
