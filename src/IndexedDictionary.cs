@@ -122,10 +122,8 @@ namespace PRIRORA.UtilsLib
         /// <param name="arrayIndex">Index of the array.</param>
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
         {
-            using (m_lock.Read())
-            {
-                m_internalKeyList.Select(k => new KeyValuePair<TKey, TValue>(k, m_internalDictionary[k])).ToArray().CopyTo(array, arrayIndex);
-            }
+            // ToList takes the pairs in key-list order under the read lock.
+            ToList().CopyTo(array, arrayIndex);
         }
 
         /// <summary>
@@ -459,7 +457,7 @@ namespace PRIRORA.UtilsLib
         {
             using (m_lock.Read())
             {
-                // Snapshot of the pairs in key-list order; GetEnumerator relies on this copy.
+                // Snapshot of the pairs in key-list order; GetEnumerator and CopyTo rely on this copy.
                 return m_internalKeyList.Select(k => new KeyValuePair<TKey, TValue>(k, m_internalDictionary[k])).ToList();
             }
         }
