@@ -133,7 +133,17 @@ namespace PRIRORA.UtilsLib
         /// <returns></returns>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            return Contains(item) && Remove(item.Key);
+            using (m_lock.Write())
+            {
+                // The value is compared and the pair removed in one write scope, so a value
+                // assigned to the key in between cannot be removed in its place.
+                bool removed = ((ICollection<KeyValuePair<TKey, TValue>>)m_internalDictionary).Remove(item);
+                if (removed)
+                {
+                    m_internalKeyList.Remove(item.Key);
+                }
+                return removed;
+            }
         }
 
         /// <summary>

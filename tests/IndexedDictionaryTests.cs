@@ -54,6 +54,8 @@ namespace PRIRORA.UtilsLib.Tests
             Assert.Equal("b", dictionary.KeyAt(0));
             Assert.False(dictionary.Remove(KeyValuePair.Create("c", 30)));
             Assert.True(dictionary.ContainsKey("c"));
+            Assert.True(dictionary.Remove(KeyValuePair.Create("c", 3)));
+            Assert.False(dictionary.ContainsKey("c"));
         }
     }
 }
